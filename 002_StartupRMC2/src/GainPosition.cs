@@ -1,5 +1,5 @@
 using System.Text;
-using RKSerialPort;
+using RMC2;
 namespace StartupRMC2
 {
     /// <summary>

@@ -3,6 +3,7 @@ namespace StartupRMC2
     using System;
     using System.ComponentModel;
     using System.Windows.Forms;
+    using RMC2;
 
     /// <summary>
     /// Modal progress window that runs exactly one Command against one RK01SC on a

@@ -1,4 +1,4 @@
-using RKSerialPort;
+using RMC2;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;

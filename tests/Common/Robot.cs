@@ -1,0 +1,136 @@
+// Test helpers: the robot stand-in (stubs/robot/robot.py) as a process of its own, a UI thread for
+// the forms, and a closer that answers the modal message boxes as a user would.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public sealed class Robot : IDisposable
+    {
+        public static readonly string Root = FindRoot();
+        public readonly string Port = Path.Combine(Path.GetTempPath(), "robot-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+        private readonly Process process;
+
+        /// <param name="seed">state lines the robot starts from, such as "firmware 1 2 0"</param>
+        public Robot(string seed = "")
+        {
+            File.WriteAllText(Port + ".state", seed);
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Root + "/stubs/robot/robot.py\" \"" + Port + "\"") { UseShellExecute = false });
+            Ui.Wait(() => File.Exists(Port) && File.ReadAllText(Port + ".state").Contains("motcount"));
+        }
+
+        private static string FindRoot()
+        {
+            string dir = Path.GetDirectoryName(typeof(Robot).Assembly.Location);
+            while (!File.Exists(Path.Combine(dir, "stubs/robot/robot.py")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            return dir;
+        }
+
+        /// <summary>One line of the robot's state, such as "pos" or "mot.3.0".</summary>
+        public int[] this[string name]
+        {
+            get
+            {
+                string line = File.ReadAllLines(Port + ".state").FirstOrDefault(l => l.StartsWith(name + " "));
+                return line == null ? null : line.Split(' ').Skip(1).Select(int.Parse).ToArray();
+            }
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+            File.Delete(Port);
+            File.Delete(Port + ".state");
+        }
+    }
+
+    public static class Ui
+    {
+        /// <summary>The captions of the message boxes closed so far, oldest first.</summary>
+        public static readonly List<string> Shown = new List<string>();
+
+        /// <summary>Polls until the condition holds or ten seconds pass.</summary>
+        public static bool Wait(Func<bool> condition)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                try { if (condition()) return true; } catch (IOException) { }
+                Thread.Sleep(50);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// One thread for every form of the run: under Mono, Windows Forms sends its worker
+        /// completions to the first thread that made a control, so that thread must live on.
+        /// </summary>
+        private static readonly BlockingCollection<Action> jobs = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var queue = new BlockingCollection<Action>();
+            Thread ui = new Thread(() => { foreach (Action job in queue.GetConsumingEnumerable()) job(); });
+            ui.IsBackground = true;
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            return queue;
+        }
+
+        /// <summary>
+        /// Runs body on the UI thread (so that Windows Forms, not the test runner, owns its
+        /// synchronization context), closes each message box that opens meanwhile, and closes any
+        /// other visible form for which done says true.
+        /// </summary>
+        public static void Run(Action body, Func<Form, bool> done = null)
+        {
+            Exception error = null;
+            var finished = new ManualResetEventSlim();
+            jobs.Add(() => { try { body(); } catch (Exception e) { error = e; } finished.Set(); });
+            // a form is done with once shown (its Load has ended); one that stays open is closed again
+            var handled = new Dictionary<Form, DateTime>();
+            var shown = new HashSet<Form>();
+            var seen = new HashSet<Form>();
+            while (!finished.Wait(100))
+            {
+                Form[] forms;
+                try { forms = Application.OpenForms.Cast<Form>().ToArray(); } catch (InvalidOperationException) { continue; }
+                foreach (Form form in forms.Where(f => f.IsHandleCreated && f.Visible))
+                {
+                    DateTime closed;
+                    if (handled.TryGetValue(form, out closed))
+                    {
+                        if (DateTime.Now - closed < TimeSpan.FromSeconds(1)) continue;
+                    }
+                    else if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        lock (Shown) Shown.Add(form.Text);
+                    }
+                    else if (seen.Add(form))
+                    {
+                        form.Shown += delegate { lock (shown) shown.Add(form); };
+                        continue;
+                    }
+                    else if (done == null || !shown.Contains(form) || !done(form))
+                    {
+                        continue;
+                    }
+                    handled[form] = DateTime.Now;
+                    form.BeginInvoke(new MethodInvoker(form.Close));
+                }
+            }
+            if (error != null) throw new Exception("on the UI thread", error);
+        }
+    }
+}

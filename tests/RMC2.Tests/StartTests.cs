@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Reflection;
+using RMC2;
+using Tests;
+using Xunit;
+
+public class StartTests
+{
+    internal static readonly Type[] NoTypes = new Type[0];
+
+    /// <summary>A working folder of its own with a Setting.xml, as a user's RMC2 folder has.</summary>
+    internal static void Session(string comName, bool normalEnd)
+    {
+        Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rmc2-" + Guid.NewGuid().ToString("N"))).FullName;
+        SettingManager.Write(new Setting { ComName = comName, NormalEnd = normalEnd }, NoTypes, "Setting.xml");
+    }
+
+    internal static void Main()
+    {
+        typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+    }
+
+    internal static Setting ReadSetting()
+    {
+        Setting setting;
+        SettingManager.Read(out setting, NoTypes, "Setting.xml");
+        return setting;
+    }
+
+    [Fact]
+    public void StartConnectsAndShowsTheScenarioWindow()
+    {
+        using (var robot = new Robot())
+        {
+            Session(robot.Port, true);
+            string title = null;
+            bool endedWhileRunning = true;
+            Ui.Run(Main, f =>
+            {
+                if (!(f is ScenarioForm)) return false;
+                title = f.Text;
+                endedWhileRunning = ReadSetting().NormalEnd;
+                return true;
+            });
+            Assert.Equal("RMC 2 - FENDABEX - EDITOR SCENARIO 1.1.0", title);
+            Assert.False(endedWhileRunning);
+            Assert.True(ReadSetting().NormalEnd);
+        }
+    }
+
+    [Fact]
+    public void PortThatDoesNotOpenIsToldAndTheWindowStillOpens()
+    {
+        Session("/nonexistent/port", true);
+        Ui.Shown.Clear();
+        string title = null;
+        Ui.Run(Main, f => f is ScenarioForm && (title = f.Text) != null);
+        Assert.Equal("Errore", Ui.Shown[0]);
+        Assert.NotNull(title);
+    }
+
+    [Fact]
+    public void StartAfterAKilledSessionWarnsAndRestoresTheBackup()
+    {
+        using (var robot = new Robot())
+        {
+            Session(robot.Port, true);
+            string[] killed = null;
+            Ui.Run(Main, f =>
+            {
+                if (!(f is ScenarioForm)) return false;
+                DisplayState.Instance.NowScen[2].AddData(7);
+                Ui.Wait(() => File.ReadAllText("Backup.xml").Contains("<int>7</int>"));
+                // what a kill at this moment leaves on disk
+                killed = new[] { File.ReadAllText("Setting.xml"), File.ReadAllText("Backup.xml") };
+                return true;
+            });
+            File.WriteAllText("Setting.xml", killed[0]);
+            File.WriteAllText("Backup.xml", killed[1]);
+            DisplayState.Instance.NowScen[2] = new Scenario();
+            Ui.Shown.Clear();
+
+            Ui.Run(Main, f => f is ScenarioForm);
+            Assert.Equal("Attenzione", Ui.Shown[0]);
+            Assert.Equal(new[] { 7 }, DisplayState.Instance.NowScen[2].MotList);
+        }
+    }
+}
