@@ -91,15 +91,16 @@ namespace Tests
         /// <summary>
         /// Runs body on the UI thread (so that Windows Forms, not the test runner, owns its
         /// synchronization context), closes each message box that opens meanwhile, and closes any
-        /// other visible form for which done says true.
+        /// other visible form for which done gives the way to close it (Close, a menu item...).
         /// </summary>
-        public static void Run(Action body, Func<Form, bool> done = null)
+        public static void Run(Action body, Func<Form, Action> done = null)
         {
             Exception error = null;
             var finished = new ManualResetEventSlim();
             jobs.Add(() => { try { body(); } catch (Exception e) { error = e; } finished.Set(); });
             // a form is done with once shown (its Load has ended); one that stays open is closed again
             var handled = new Dictionary<Form, DateTime>();
+            var close = new Dictionary<Form, Action>();
             var shown = new HashSet<Form>();
             var seen = new HashSet<Form>();
             while (!finished.Wait(100))
@@ -122,12 +123,13 @@ namespace Tests
                         form.Shown += delegate { lock (shown) shown.Add(form); };
                         continue;
                     }
-                    else if (done == null || !shown.Contains(form) || !done(form))
+                    else if (done == null || !shown.Contains(form) || (close[form] = done(form)) == null)
                     {
                         continue;
                     }
                     handled[form] = DateTime.Now;
-                    form.BeginInvoke(new MethodInvoker(form.Close));
+                    Action closing;
+                    form.BeginInvoke(close.TryGetValue(form, out closing) ? closing : form.Close);
                 }
             }
             if (error != null) throw new Exception("on the UI thread", error);

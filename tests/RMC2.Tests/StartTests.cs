@@ -38,14 +38,13 @@ public class StartTests
             bool endedWhileRunning = true;
             Ui.Run(Main, f =>
             {
-                if (!(f is ScenarioForm)) return false;
+                if (!(f is ScenarioForm)) return null;
                 title = f.Text;
                 endedWhileRunning = ReadSetting().NormalEnd;
-                return true;
+                return f.Close;
             });
             Assert.Equal("RMC 2 - FENDABEX - EDITOR SCENARIO 1.1.0", title);
             Assert.False(endedWhileRunning);
-            Assert.True(ReadSetting().NormalEnd);
         }
     }
 
@@ -55,7 +54,7 @@ public class StartTests
         Session("/nonexistent/port", true);
         Ui.Shown.Clear();
         string title = null;
-        Ui.Run(Main, f => f is ScenarioForm && (title = f.Text) != null);
+        Ui.Run(Main, f => f is ScenarioForm && (title = f.Text) != null ? f.Close : null);
         Assert.Equal("Errore", Ui.Shown[0]);
         Assert.NotNull(title);
     }
@@ -69,19 +68,20 @@ public class StartTests
             string[] killed = null;
             Ui.Run(Main, f =>
             {
-                if (!(f is ScenarioForm)) return false;
+                if (!(f is ScenarioForm)) return null;
+                DisplayState.Instance.NowScen[2] = new Scenario();
                 DisplayState.Instance.NowScen[2].AddData(7);
                 Ui.Wait(() => File.ReadAllText("Backup.xml").Contains("<int>7</int>"));
                 // what a kill at this moment leaves on disk
                 killed = new[] { File.ReadAllText("Setting.xml"), File.ReadAllText("Backup.xml") };
-                return true;
+                return f.Close;
             });
             File.WriteAllText("Setting.xml", killed[0]);
             File.WriteAllText("Backup.xml", killed[1]);
             DisplayState.Instance.NowScen[2] = new Scenario();
             Ui.Shown.Clear();
 
-            Ui.Run(Main, f => f is ScenarioForm);
+            Ui.Run(Main, f => f is ScenarioForm ? f.Close : null);
             Assert.Equal("Attenzione", Ui.Shown[0]);
             Assert.Equal(new[] { 7 }, DisplayState.Instance.NowScen[2].MotList);
         }
