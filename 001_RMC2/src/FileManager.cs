@@ -177,10 +177,10 @@ namespace RMC2
 							savedInt[i] = int.Parse(temp[i + 1]);
 						}
 						// A speed field of 0x0a or 0x0b marks a gain row rather than a pose; only
-						// speed and fields 14, 15, 19, 20 are passed on.
+						// speed and CH12, CH13, CH17, CH18 (fields 13, 14, 18, 19) are passed on.
 						if ((savedInt[0] == 0x0a) || (savedInt[0] == 0x0b))
 						{
-							GainPosition _gainPos = new GainPosition((byte)savedInt[0], savedInt[14], savedInt[15], savedInt[19], savedInt[20]);
+							GainPosition _gainPos = new GainPosition((byte)savedInt[0], savedInt[13], savedInt[14], savedInt[18], savedInt[19]);
 							retMot.AddData(_gainPos);
 						}
 						else

@@ -606,12 +606,13 @@ namespace RMC2
                     case 10:
                     case 11:
                         wk = new byte[24];
+                        // wk[i] is joint i: the speed byte rxb[1] is not copied.
                         Array.Copy(rxb, 2, wk, 0, 24);
                         //remove the gain offset from the values
-                        int WAIST = wk[14] - GAIN_OFFSET;
-                        int WRIST = wk[13] - GAIN_OFFSET;
-                        int HAND = wk[19] - GAIN_OFFSET;
-                        int WHEEL = wk[18] - GAIN_OFFSET;
+                        int WAIST = wk[13] - GAIN_OFFSET;
+                        int WRIST = wk[12] - GAIN_OFFSET;
+                        int HAND = wk[18] - GAIN_OFFSET;
+                        int WHEEL = wk[17] - GAIN_OFFSET;
 
                         GainPosition cPos = new GainPosition(rxb[1], WRIST, WAIST, WHEEL, HAND);
                         return cPos;

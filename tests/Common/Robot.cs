@@ -47,6 +47,12 @@ namespace Tests
             }
         }
 
+        /// <summary>Stops the robot where it is, so that nothing answers on the line.</summary>
+        public void Stop()
+        {
+            Process.Start("kill", "-STOP " + process.Id).WaitForExit();
+        }
+
         public void Dispose()
         {
             process.Kill();

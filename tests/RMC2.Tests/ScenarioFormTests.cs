@@ -30,37 +30,20 @@ public class ScenarioFormTests
         foreach (ListViewItem item in view.Items) item.Selected = rows.Contains(item.Index);
     }
 
-    /// <summary>Failures that SerialController reported, as the program's start subscribes to them.</summary>
-    internal static int Fails;
-
-    static ScenarioFormTests()
-    {
-        SerialController.Instance.NotifyCommunicationFail += () => Fails++;
-    }
-
     /// <summary>Shows the scenario window on the UI thread against a robot, runs the job, closes it.</summary>
     private static void WithForm(Robot robot, Action<ScenarioForm> job)
     {
         for (int i = 0; i < 4; i++) DisplayState.Instance.NowScen[i] = new Scenario();
         DisplayState.Instance.ScenIndex = 0;
-        Assert.True(SerialController.Instance.Open(robot.Port));
-        Ui.Shown.Clear();
-        try
+        RobotTests.WithRobot(robot, () =>
         {
-            Ui.Run(() =>
+            using (var form = new ScenarioForm())
             {
-                using (var form = new ScenarioForm())
-                {
-                    form.Show();
-                    job(form);
-                    form.Close();
-                }
-            });
-        }
-        finally
-        {
-            SerialController.Instance.Close();
-        }
+                form.Show();
+                job(form);
+                form.Close();
+            }
+        });
     }
 
     [Fact]
