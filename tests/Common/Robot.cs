@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -23,7 +24,7 @@ namespace Tests
         public Robot(string seed = "")
         {
             File.WriteAllText(Port + ".state", seed);
-            process = Process.Start(new ProcessStartInfo("python3", "\"" + Root + "/stubs/robot/robot.py\" \"" + Port + "\"") { UseShellExecute = false });
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Root + "/stubs/robot/robot.py\" \"" + Port + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             Ui.Wait(() => File.Exists(Port) && File.ReadAllText(Port + ".state").Contains("motcount"));
         }
 
@@ -67,6 +68,17 @@ namespace Tests
         /// <summary>The captions of the message boxes closed so far, oldest first.</summary>
         public static readonly List<string> Shown = new List<string>();
 
+        /// <summary>A private field of a form or class, such as a form's button.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static void Click(Form form, string button)
+        {
+            Field<Button>(form, button).PerformClick();
+        }
+
         /// <summary>Polls until the condition holds or ten seconds pass.</summary>
         public static bool Wait(Func<bool> condition)
         {
@@ -104,38 +116,29 @@ namespace Tests
             Exception error = null;
             var finished = new ManualResetEventSlim();
             jobs.Add(() => { try { body(); } catch (Exception e) { error = e; } finished.Set(); });
-            // a form is done with once shown (its Load has ended); one that stays open is closed again
-            var handled = new Dictionary<Form, DateTime>();
-            var close = new Dictionary<Form, Action>();
-            var shown = new HashSet<Form>();
-            var seen = new HashSet<Form>();
+            var handled = new HashSet<Form>();
+            FieldInfo shown = typeof(Form).GetField("shown_raised", BindingFlags.NonPublic | BindingFlags.Instance);
             while (!finished.Wait(100))
             {
                 Form[] forms;
                 try { forms = Application.OpenForms.Cast<Form>().ToArray(); } catch (InvalidOperationException) { continue; }
-                foreach (Form form in forms.Where(f => f.IsHandleCreated && f.Visible))
+                foreach (Form form in forms.Where(f => f.IsHandleCreated && f.Visible && !handled.Contains(f)))
                 {
-                    DateTime closed;
-                    if (handled.TryGetValue(form, out closed))
-                    {
-                        if (DateTime.Now - closed < TimeSpan.FromSeconds(1)) continue;
-                    }
-                    else if (form.GetType().Name == "MessageBoxForm")
+                    Action closing = form.Close;
+                    if (form.GetType().Name == "MessageBoxForm")
                     {
                         lock (Shown) Shown.Add(form.Text);
                     }
-                    else if (seen.Add(form))
-                    {
-                        form.Shown += delegate { lock (shown) shown.Add(form); };
-                        continue;
-                    }
-                    else if (done == null || !shown.Contains(form) || (close[form] = done(form)) == null)
+                    // a form is done with once Mono has raised its Shown (its Load has ended)
+                    else if (done == null || !(bool)shown.GetValue(form) || (closing = done(form)) == null)
                     {
                         continue;
                     }
-                    handled[form] = DateTime.Now;
-                    Action closing;
-                    form.BeginInvoke(close.TryGetValue(form, out closing) ? closing : form.Close);
+                    handled.Add(form);
+                    form.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        try { closing(); } catch (Exception e) { error = e; form.Close(); }
+                    }));
                 }
             }
             if (error != null) throw new Exception("on the UI thread", error);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using RMC2;
 using GainPosition = StartupRMC2.GainPosition;
 using Tests;
@@ -29,6 +30,8 @@ public class RobotTests
         }
         finally
         {
+            // as a user does, the window is closed once the robot has answered the last send
+            Ui.Wait(() => Ui.Field<Thread>(SerialController.Instance, "sendThread")?.IsAlive != true);
             SerialController.Instance.Close();
         }
     }

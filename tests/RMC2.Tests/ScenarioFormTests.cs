@@ -9,24 +9,14 @@ using Xunit;
 
 public class ScenarioFormTests
 {
-    private static T Get<T>(object form, string field)
-    {
-        return (T)form.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-    }
-
-    private static void Click(ScenarioForm form, string button)
-    {
-        Get<Button>(form, button).PerformClick();
-    }
-
     private static string[] Rows(ScenarioForm form)
     {
-        return Get<ListView>(form, "listViewScenario").Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + ":" + i.SubItems[1].Text).ToArray();
+        return Ui.Field<ListView>(form, "listViewScenario").Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + ":" + i.SubItems[1].Text).ToArray();
     }
 
     private static void Select(ScenarioForm form, string list, params int[] rows)
     {
-        ListView view = Get<ListView>(form, list);
+        ListView view = Ui.Field<ListView>(form, list);
         foreach (ListViewItem item in view.Items) item.Selected = rows.Contains(item.Index);
     }
 
@@ -52,7 +42,7 @@ public class ScenarioFormTests
         using (var robot = new Robot("motcount 0 0 0 5" + string.Concat(Enumerable.Repeat(" 0", 35)) + " 40\n"))
         {
             string[] counts = null;
-            WithForm(robot, form => counts = Get<ListView>(form, "listViewMotions").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray());
+            WithForm(robot, form => counts = Ui.Field<ListView>(form, "listViewMotions").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray());
             Assert.Equal(40, counts.Length);
             Assert.Equal("5", counts[3]);
             Assert.Equal("40", counts[39]);
@@ -68,35 +58,35 @@ public class ScenarioFormTests
             WithForm(robot, form =>
             {
                 Select(form, "listViewMotions", 3);
-                Click(form, "buttonAddMot");
-                Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonAddMot");
                 Select(form, "listViewMotions", 5);
-                Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonAddMot");
                 Assert.Equal(new[] { "0:M3", "1:M3", "2:M5" }, Rows(form));
 
                 Select(form, "listViewScenario", 2);
-                Click(form, "buttonUp");
+                Ui.Click(form, "buttonUp");
                 Assert.Equal(new[] { "0:M3", "1:M5", "2:M3" }, Rows(form));
                 Assert.Equal(new[] { 3, 5, 3 }, DisplayState.Instance.NowScen[0].MotList);
 
                 Select(form, "listViewScenario", 0);
-                Click(form, "buttonDown");
+                Ui.Click(form, "buttonDown");
                 Assert.Equal(new[] { "0:M5", "1:M3", "2:M3" }, Rows(form));
                 Assert.Equal(new[] { 5, 3, 3 }, DisplayState.Instance.NowScen[0].MotList);
 
                 Select(form, "listViewScenario", 0, 2);
-                Click(form, "buttonDelete");
+                Ui.Click(form, "buttonDelete");
                 Assert.Equal(new[] { "0:M3" }, Rows(form));
                 Assert.Equal(new[] { 3 }, DisplayState.Instance.NowScen[0].MotList);
 
-                Get<ComboBox>(form, "comboBoxScenNo").SelectedIndex = 1;
+                Ui.Field<ComboBox>(form, "comboBoxScenNo").SelectedIndex = 1;
                 Assert.Empty(Rows(form));
-                Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonAddMot");
                 Assert.Equal(new[] { 5 }, DisplayState.Instance.NowScen[1].MotList);
 
-                Get<ComboBox>(form, "comboBoxScenNo").SelectedIndex = 0;
+                Ui.Field<ComboBox>(form, "comboBoxScenNo").SelectedIndex = 0;
                 Assert.Equal(new[] { "0:M3" }, Rows(form));
-                Click(form, "buttonClear");
+                Ui.Click(form, "buttonClear");
                 Assert.Empty(Rows(form));
                 Assert.Empty(DisplayState.Instance.NowScen[0].MotList);
                 Assert.Equal(new[] { 5 }, DisplayState.Instance.NowScen[1].MotList);
@@ -112,10 +102,10 @@ public class ScenarioFormTests
             WithForm(robot, form =>
             {
                 Select(form, "listViewMotions", 4);
-                Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonAddMot");
                 Select(form, "listViewMotions");
                 Select(form, "listViewScenario");
-                foreach (string button in new[] { "buttonAddMot", "buttonDelete", "buttonUp", "buttonDown" }) Click(form, button);
+                foreach (string button in new[] { "buttonAddMot", "buttonDelete", "buttonUp", "buttonDown" }) Ui.Click(form, button);
                 Assert.Equal(new[] { "0:M4" }, Rows(form));
             });
             Assert.Equal(new[] { "Cautela", "Cautela", "Cautela", "Cautela" }, Ui.Shown);
@@ -146,21 +136,21 @@ public class ScenarioFormTests
         {
             WithForm(robot, form =>
             {
-                Get<ComboBox>(form, "comboBoxScenNo").SelectedIndex = 2;
+                Ui.Field<ComboBox>(form, "comboBoxScenNo").SelectedIndex = 2;
                 Select(form, "listViewMotions", 6);
-                Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonAddMot");
                 Select(form, "listViewMotions", 1);
-                Click(form, "buttonAddMot");
-                Click(form, "buttonWriteScen");
+                Ui.Click(form, "buttonAddMot");
+                Ui.Click(form, "buttonWriteScen");
                 Assert.Equal(new[] { 0, 0, 2, 0 }, robot["scencount"]);
                 Assert.Equal(new[] { 6, 1 }, robot["scen.2"].Take(2));
 
                 DisplayState.Instance.NowScen[2] = new Scenario();
-                Click(form, "buttonReadScen");
+                Ui.Click(form, "buttonReadScen");
                 Assert.Equal(new[] { "0:M6", "1:M1" }, Rows(form));
                 Assert.Equal(new[] { 6, 1 }, DisplayState.Instance.NowScen[2].MotList);
 
-                Click(form, "buttonPlayScen");
+                Ui.Click(form, "buttonPlayScen");
                 Assert.True(Ui.Wait(() => robot["pos"][0] == 100));
                 Assert.Equal(pose.Split(' ').Skip(1).Select(int.Parse), robot["pos"]);
             });
@@ -173,7 +163,7 @@ public class ScenarioFormTests
         using (var robot = new Robot())
         {
             StartTests.Session(robot.Port, true);
-            Ui.Run(StartTests.Main, f => f is ScenarioForm ? () => Get<ToolStripMenuItem>(f, "closeCToolStripMenuItem").PerformClick() : null);
+            Ui.Run(StartTests.Main, f => f is ScenarioForm ? () => Ui.Field<ToolStripMenuItem>(f, "closeCToolStripMenuItem").PerformClick() : null);
             Assert.True(StartTests.ReadSetting().NormalEnd);
         }
     }
