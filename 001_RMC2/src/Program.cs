@@ -49,7 +49,7 @@ namespace RMC2
 			};
 			DisplayState.Instance.NotifyConnectionChange += showFirmVer;
 			SerialController.Instance.NotifyCommunicationFail += tellFail;
-			form.Text = title + " " + DisplayState.Instance.FirmVerStr;
+			showFirmVer();
 
 			if (SerialController.Instance.Open(DisplayState.Instance.ComName))
 			{
@@ -76,7 +76,7 @@ namespace RMC2
 		}
 
 		/// <summary>表示状態をバックアップファイルに書き込む</summary>
-		internal static void SaveBackup()
+		private static void SaveBackup()
 		{
 			Backup backup = new Backup();
 			backup.SetData(DisplayState.Instance);
