@@ -9,8 +9,7 @@ namespace RMC2
 	public class DisplayState
 	{
 		/// <summary>
-		/// Has no null check, so setting IsConnected with no subscriber throws
-		/// NullReferenceException.
+		/// Raised on every set of IsConnected; with no subscriber nothing is raised.
 		/// </summary>
 		public event StateChangedEventHandler NotifyConnectionChange;
 		public string FirmVerStr
@@ -42,7 +41,7 @@ namespace RMC2
 		{
 			get { return isConnected; }
 			set {isConnected = value;
-				NotifyConnectionChange();
+				NotifyConnectionChange?.Invoke();
 			}
 		}
 		private bool isSync = false;

@@ -30,20 +30,21 @@ namespace RMC2
 			string secondLine = "SPD,CH0,CH1,CH2,CH3,CH4,CH5,CH6,CH7,CH8,CH9,CH10,CH11,CH12,CH13,CH14,CH15,CH16,CH17,CH18,CH19,CH20,CH21,CH22,CH23";
 			try
 			{
-				// Passing false truncates any existing file; if a write throws, the writer is not
+				// Passing false truncates any existing file; if a write throws, the writer is still
 				// closed and the method returns false.
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8);
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8))
+				{
+					sw.WriteLine(firstLine);
+					sw.WriteLine(secondLine);
+					sw.Flush();
 
-				sw.WriteLine(firstLine);
-				sw.WriteLine(secondLine);
-				sw.Flush();
+					// Position.ToString puts speed first, then 24 channels, matching the SPD,CH0..CH23
+					// header.
+					sw.WriteLine(srcPos.ToString());
+					sw.Flush();
 
-				// Position.ToString puts speed first, then 24 channels, matching the SPD,CH0..CH23
-				// header.
-				sw.WriteLine(srcPos.ToString());
-				sw.Flush();
-
-				sw.Close();
+					sw.Close();
+				}
 			}
 			catch
 			{
@@ -62,7 +63,7 @@ namespace RMC2
 			string oneLine;
 			string[] temp;
 			byte[] savedByte;
-			System.IO.StreamReader sr;
+			System.IO.StreamReader sr = null;
 			int i;
 			Position _returnPos;
 			try
@@ -97,6 +98,7 @@ namespace RMC2
 			}
 			catch
 			{
+				if (sr != null) sr.Close();
 				_returnPos = null;
 			}
 
@@ -117,16 +119,17 @@ namespace RMC2
 
 			try
 			{
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8);
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8))
+				{
+					sw.WriteLine(firstLine);
+					sw.WriteLine(secondLine);
+					sw.Flush();
 
-				sw.WriteLine(firstLine);
-				sw.WriteLine(secondLine);
-				sw.Flush();
+					sw.WriteLine(srcMot.ToString());
+					sw.Flush();
 
-				sw.WriteLine(srcMot.ToString());
-				sw.Flush();
-
-				sw.Close();
+					sw.Close();
+				}
 			}
 			catch
 			{
@@ -142,6 +145,7 @@ namespace RMC2
 		/// <returns>モーションデータ（失敗した場合はnull）</returns>
 		public static Motion LoadMotData(string fileName)
 		{
+			System.IO.StreamReader sr = null;
 			try
 			{
 				Motion retMot = new Motion();
@@ -151,7 +155,7 @@ namespace RMC2
 				// savedInt[1..24] are CH0..CH23.
 				int[] savedInt = new int[25];
 
-				System.IO.StreamReader sr = new System.IO.StreamReader(fileName, System.Text.Encoding.UTF8);
+				sr = new System.IO.StreamReader(fileName, System.Text.Encoding.UTF8);
 
 
 
@@ -204,6 +208,7 @@ namespace RMC2
 			}
 			catch
 			{
+				if (sr != null) sr.Close();
 				return null;
 			}
 		}
@@ -221,16 +226,17 @@ namespace RMC2
 
 			try
 			{
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8);
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8))
+				{
+					sw.WriteLine(firstLine);
+					sw.WriteLine(secondLine);
+					sw.Flush();
 
-				sw.WriteLine(firstLine);
-				sw.WriteLine(secondLine);
-				sw.Flush();
+					sw.WriteLine(srcScen.ToString());
+					sw.Flush();
 
-				sw.WriteLine(srcScen.ToString());
-				sw.Flush();
-
-				sw.Close();
+					sw.Close();
+				}
 			}
 			catch
 			{
@@ -246,13 +252,14 @@ namespace RMC2
 		/// <returns>シナリオデータ（失敗した場合はnull）</returns>
 		public static Scenario LoadScenData(string fileName)
 		{
+			System.IO.StreamReader sr = null;
 			try
 			{
 				Scenario retScen = new Scenario();
 				string oneLine;
 				string[] temp = new string[0];
 
-				System.IO.StreamReader sr = new System.IO.StreamReader(fileName, System.Text.Encoding.UTF8);
+				sr = new System.IO.StreamReader(fileName, System.Text.Encoding.UTF8);
 
 				oneLine = sr.ReadLine();
 
@@ -279,6 +286,7 @@ namespace RMC2
 			}
 			catch
 			{
+				if (sr != null) sr.Close();
 				return null;
 			}
 		}
@@ -296,16 +304,17 @@ namespace RMC2
 
 			try
 			{
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8);
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName, false, Encoding.UTF8))
+				{
+					sw.WriteLine(firstLine);
+					sw.WriteLine(secondLine);
+					sw.Flush();
 
-				sw.WriteLine(firstLine);
-				sw.WriteLine(secondLine);
-				sw.Flush();
+					sw.WriteLine(srcTrim.ToString());
+					sw.Flush();
 
-				sw.WriteLine(srcTrim.ToString());
-				sw.Flush();
-
-				sw.Close();
+					sw.Close();
+				}
 			}
 			catch
 			{
@@ -324,7 +333,7 @@ namespace RMC2
 			string oneLine;
 			string[] temp = new string[0];
 			int[] savedInt;
-			System.IO.StreamReader sr;
+			System.IO.StreamReader sr = null;
 			int i;
 			Trim _returnTrim;
 			try
@@ -355,6 +364,7 @@ namespace RMC2
 			}
 			catch
 			{
+				if (sr != null) sr.Close();
 				_returnTrim = null;
 			}
 

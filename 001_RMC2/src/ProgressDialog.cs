@@ -241,6 +241,7 @@ namespace RMC2
                 if (nowPos == null)
                 {
                     isFailInCommunication();
+                    return;
                 }
                 bgWorker.ReportProgress(50);
                 DisplayState.Instance.NowPos = nowPos;
@@ -248,6 +249,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
             bgWorker.ReportProgress(100);
             e.Result = "Prelvamento attuale posizioni COMPLETO!";
@@ -264,6 +266,7 @@ namespace RMC2
                 if (nowPos == null)
                 {
                     isFailInCommunication();
+                    return;
                 }
                 bgWorker.ReportProgress(50);
                 DisplayState.Instance.NowPos = nowPos;
@@ -271,6 +274,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
             bgWorker.ReportProgress(100);
             e.Result = "Lettura Home Position COMPLETO!";
@@ -288,6 +292,7 @@ namespace RMC2
                 if (error != 0) 
                 {
                     isFailInCommunication();
+                    return;
                 }
                 bgWorker.ReportProgress(20);
                 // SetHomePos takes no position, so it works on whatever SetPos has just sent.
@@ -295,6 +300,7 @@ namespace RMC2
                 if (error != 0)
                 {
                     isFailInCommunication();
+                    return;
                 }
                 bgWorker.ReportProgress(60);
 
@@ -307,6 +313,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
             bgWorker.ReportProgress(100);
             e.Result = "Scrittura Home Position COMPLETA!";
@@ -325,6 +332,7 @@ namespace RMC2
                 if (error != 0)
                 {
                     isFailInCommunication();
+                    return;
                 }
                 bgWorker.ReportProgress(50);
                 for (int i = 0; i < 24; i++)
@@ -335,6 +343,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
             bgWorker.ReportProgress(100);
             e.Result = "Scrittura Home Position COMPLETA!";
@@ -350,14 +359,14 @@ namespace RMC2
                 //指定したモーションを読む
                 byte index = (byte)DisplayState.Instance.MotIndex;
                 int num = target.ReadPosNum(index);
-                if (num < 0) { isFailInCommunication(); }
+                if (num < 0) { isFailInCommunication(); return; }
                 bgWorker.ReportProgress(20);
 
                 Motion tmp = new Motion();
                 for (byte readIndex = 0; readIndex < num; readIndex++)
                 {
                     AbstractPosition data = target.ReadPos(index, readIndex);
-                    if (data == null) { isFailInCommunication(); continue; }
+                    if (data == null) { isFailInCommunication(); return; }
                     tmp.AddData(data);
                     // Integer math multiplies first. For num = 5 and readIndex = 4: 20 + 320 / 5 =
                     // 84. The loop never reports 100, and num is above 0 whenever the body runs,
@@ -365,13 +374,14 @@ namespace RMC2
                     bgWorker.ReportProgress(20 + 80 * readIndex / num);
                 }
 
-                // The slot is replaced only after the loop. An exception before this line leaves
-                // the previous Motion in NowMot untouched.
+                // The slot is replaced only after the loop. A failed read or an exception before
+                // this line leaves the previous Motion in NowMot untouched.
                 DisplayState.Instance.NowMot[index] = tmp;
             }
             catch
             {
                 isFailInCommunication();
+                return;
             }
             bgWorker.ReportProgress(100);
             e.Result = "Lettura Movimenti COMPLETO!";
@@ -394,7 +404,7 @@ namespace RMC2
                 {
                     // An empty motion sends no positions, only a count of 0.
                     error = target.WritePosNum(index, 0);
-                    if (error != 0) { isFailInCommunication(); }
+                    if (error != 0) { isFailInCommunication(); return; }
                     bgWorker.ReportProgress(50);
                     
                 }
@@ -412,7 +422,7 @@ namespace RMC2
                         {
                             error = target.WritePos(index, writeIndex, (Position)tmpMot.PosList[writeIndex]);
                         }
-                        if (error != 0) { isFailInCommunication(); }
+                        if (error != 0) { isFailInCommunication(); return; }
                         // For num = 4, the last write reports 3 * 80 / 4 = 60. The jump to 100
                         // comes only after the count is written.
                         bgWorker.ReportProgress(writeIndex * 80 / num);
@@ -429,6 +439,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
             bgWorker.ReportProgress(100);
             e.Result = "Scrittura Movimenti COMPLETA!";
@@ -458,6 +469,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
 
             bgWorker.ReportProgress(100);
@@ -473,24 +485,24 @@ namespace RMC2
             {
                 byte index = (byte)DisplayState.Instance.ScenIndex;
                 int num = target.ReadMotNum(index);
-                if (num < 0) { isFailInCommunication(); }
+                if (num < 0) { isFailInCommunication(); return; }
                 bgWorker.ReportProgress(20);
 
                 Scenario tmp = new Scenario();
                 for (byte readIndex = 0; readIndex < num; readIndex++)
                 {
                     int data = target.ReadMot(index, readIndex);
-                    if (data == -1) { isFailInCommunication(); continue; }
+                    if (data == -1) { isFailInCommunication(); return; }
                     tmp.AddData(data);
                     bgWorker.ReportProgress(20 + 80 * readIndex / num);
                 }
-                // As with motions, the slot is replaced only when the loop finishes without an
-                // exception.
+                // As with motions, the slot is replaced only when every read in the loop passed.
                 DisplayState.Instance.NowScen[index] = tmp;
             }
             catch
             {
                 isFailInCommunication();
+                return;
             }
 
             bgWorker.ReportProgress(100);
@@ -540,6 +552,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
 
             bgWorker.ReportProgress(100);
@@ -555,11 +568,11 @@ namespace RMC2
             {
                 //トリム(=CalibrationData)モードに入るPositionオブジェクトのダミーを送る
                 int error = target.SetPos(new Position());
-                if (error != 0) { isFailInCommunication(); }
+                if (error != 0) { isFailInCommunication(); return; }
                 bgWorker.ReportProgress(10);
 
                 Trim tmpTrim = target.ReadTrim();
-                if (tmpTrim == null) { isFailInCommunication(); }
+                if (tmpTrim == null) { isFailInCommunication(); return; }
                 else 
                 {
                     bgWorker.ReportProgress(50);
@@ -572,6 +585,7 @@ namespace RMC2
             catch
             {
                 isFailInCommunication();
+                return;
             }
 
             bgWorker.ReportProgress(100);
@@ -600,6 +614,8 @@ namespace RMC2
             // The flag has to be cleared before Close. ProgressDialog_FormClosing cancels every
             // close while it is true, so the dialog would otherwise stay open.
             bgAlive = false;
+            // The result is painted before the UI thread waits the second before closing.
+            Application.DoEvents();
             Thread.Sleep(1000);
             this.Close();
         }

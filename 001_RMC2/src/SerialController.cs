@@ -229,15 +229,18 @@ namespace RMC2
         }
 
         /// <summary>
-        /// Sends on the calling thread without checking sendThread, so it can overlap a background
-        /// send on the shared port buffers.
+        /// Sends on the calling thread; a background send in progress is waited for, since both
+        /// use the shared port buffers.
         /// </summary>
         public void SendPosNow(Position pos)
         {
             int rvalue = 0;
             try
             {
-                rvalue = this.target.SetPos(pos);
+                lock (this.target)
+                {
+                    rvalue = this.target.SetPos(pos);
+                }
                 if (rvalue == -1)
                 {
                     this.NotifyCommunicationFail();
@@ -458,29 +461,32 @@ namespace RMC2
         /// </summary>
         public void Run()
         {
-            //ポジションに変更があった場合，ポジションを書き込む．
-            if(this.nextPosChanged == true)
+            lock (this.target)
             {
-                this.nextPosChanged = false;
-                this.SendPos();
-            }
-            //トリムに変更があった場合，トリムを書き込む．
-            else if (this.nextTrimChanged == true)
-            {
-                this.nextTrimChanged = false;
-                this.SendTrim();
-            }	
-            //モーション再生に変更があった場合，それを要求する．
-            else if (this.nextPlayMotChanged == true)
-            {
-                this.nextPlayMotChanged = false;
-                this.PlayMot();
-            }
-            //シナリオ再生に変更があった場合，それを要求する．
-            else if (this.nextPlayScenChanged == true)
-            {
-                this.nextPlayScenChanged = false;
-                this.PlayScen();
+                //ポジションに変更があった場合，ポジションを書き込む．
+                if(this.nextPosChanged == true)
+                {
+                    this.nextPosChanged = false;
+                    this.SendPos();
+                }
+                //トリムに変更があった場合，トリムを書き込む．
+                else if (this.nextTrimChanged == true)
+                {
+                    this.nextTrimChanged = false;
+                    this.SendTrim();
+                }	
+                //モーション再生に変更があった場合，それを要求する．
+                else if (this.nextPlayMotChanged == true)
+                {
+                    this.nextPlayMotChanged = false;
+                    this.PlayMot();
+                }
+                //シナリオ再生に変更があった場合，それを要求する．
+                else if (this.nextPlayScenChanged == true)
+                {
+                    this.nextPlayScenChanged = false;
+                    this.PlayScen();
+                }
             }
         }
     }

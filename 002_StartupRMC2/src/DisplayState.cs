@@ -14,12 +14,11 @@ namespace StartupRMC2
         {
             get { return nowProsess; }
             // Every set raises the change notice, even when the value is unchanged.
-            set { nowProsess = value; NotifyProcessChangeEvent(); }
+            set { nowProsess = value; NotifyProcessChangeEvent?.Invoke(); }
         }
 
         /// <summary>
-        /// Null until a handler subscribes; setting NowProsess with no subscriber would throw on
-        /// the call.
+        /// Null until a handler subscribes; setting NowProsess with no subscriber raises nothing.
         /// </summary>
         private StateChangedEventHandler NotifyProcessChangeEvent = null;
 

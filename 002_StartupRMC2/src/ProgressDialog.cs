@@ -226,6 +226,7 @@ namespace StartupRMC2
                 {
                     // comunicazione fallita
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(50);
@@ -236,6 +237,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
             worker.ReportProgress(100);
             // This result text is set whenever the method reaches its end.
@@ -261,6 +263,7 @@ namespace StartupRMC2
                 {
                     // Comunicazione fallita
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(50);
@@ -271,6 +274,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
             worker.ReportProgress(100);
             e.Result = "Lettura Home Position COMPLETA!";
@@ -300,6 +304,7 @@ namespace StartupRMC2
                 if (result != 0)
                 {
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(20);
@@ -309,6 +314,7 @@ namespace StartupRMC2
                 if (result != 0)
                 {
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(60);
@@ -323,6 +329,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -351,6 +358,7 @@ namespace StartupRMC2
                 {
                     // comunicazione fallita
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(50);
@@ -365,6 +373,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -396,6 +405,7 @@ namespace StartupRMC2
                 if (num < 0)
                 {
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(20);
@@ -411,7 +421,7 @@ namespace StartupRMC2
                     {
                         // comunicazione fallita
                         b.Invoke();
-
+                        return;
                     }
                     else
                     {
@@ -423,14 +433,15 @@ namespace StartupRMC2
                     }
                 }
 
-                // Replaces the whole slot with a new Motion holding only the positions that were
-                // read successfully.
+                // Replaces the whole slot with a new Motion only when every position was read; a
+                // failed read above ends the job with the old Motion in place.
                 DisplayState.Instance.NowMot[posNum] = rMot;
             }
             catch//通信fail
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -469,6 +480,7 @@ namespace StartupRMC2
                     {
                         //失敗処理
                         b.Invoke();
+                        return;
                     }
 
                     //正常終了処理
@@ -495,6 +507,7 @@ namespace StartupRMC2
                         {
                             //失敗処理
                             b.Invoke();
+                            return;
                         }
 
                         //進捗状況の報告
@@ -519,6 +532,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -568,6 +582,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -597,6 +612,7 @@ namespace StartupRMC2
                 if (num < 0)
                 {
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(20);
@@ -613,6 +629,7 @@ namespace StartupRMC2
                     {
                         //通信fail
                         b.Invoke();
+                        return;
                     }
                     else
                     {
@@ -623,14 +640,14 @@ namespace StartupRMC2
                     }
                 }
 
-                // Replaces the slot with a new Scenario holding only the motion numbers read
-                // successfully.
+                // Replaces the slot with a new Scenario only when every motion number was read.
                 DisplayState.Instance.NowScen[scenNum] = rScen;
             }
             catch//通信fail
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -710,6 +727,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
 
             //終了処理
@@ -732,12 +750,13 @@ namespace StartupRMC2
             try
             {
                 // A default Position is sent before the trim is read; a non-zero result raises the
-                // failure event but does not stop the read.
+                // failure event and ends the job without the read.
                 int result = target.SetPos(new Position());
                 if (result != 0)
                 {
                     // comunicazione fallita
                     b.Invoke();
+                    return;
                 }
 
                 worker.ReportProgress(10);
@@ -747,6 +766,7 @@ namespace StartupRMC2
                 {
                     // comunicazione fallita
                     b.Invoke();
+                    return;
                 }
                 else//通信success
                 {
@@ -760,6 +780,7 @@ namespace StartupRMC2
             {
                 // comunicazione fallita
                 b.Invoke();
+                return;
             }
             worker.ReportProgress(100);
             e.Result = "Lettura Calibrazione - Trim COMPLETA!";
@@ -781,6 +802,8 @@ namespace StartupRMC2
             this.label1.Text = e.Result != null ? e.Result.ToString() : string.Empty;
             // Must be cleared before Close, otherwise FormClosing cancels the close.
             this.bgAlive = false;
+            // The result is painted before the UI thread waits the second before closing.
+            Application.DoEvents();
             System.Threading.Thread.Sleep(1000);
             this.Close();
         }

@@ -206,23 +206,26 @@ namespace StartupRMC2
         {
             nextPos = pos;
             nextPosChanged = true;
-            // While a send thread is alive the timer is already running, so the flag alone is
-            // enough for the request to be picked up.
-            if (IsSending())
+            // While a send thread is alive and the timer runs, the flag alone is enough for the
+            // request to be picked up.
+            if (IsSending() && sbTimer.Enabled)
                 return;
             if (!sbTimer.Enabled)
                 sbTimer.Enabled = true;
         }
 
         /// <summary>
-        /// Bypasses the queue and the send thread, so it runs on the caller's thread and can
-        /// overlap a queued send.
+        /// Bypasses the queue and the send thread, so it runs on the caller's thread; a queued
+        /// send in progress is waited for, since both use the shared port buffers.
         /// </summary>
         public void SendPosNow(Position pos)
         {
             try
             {
-                if (target.SetPos(pos) != 0)
+                int result;
+                lock (target)
+                    result = target.SetPos(pos);
+                if (result != 0)
                     NotifyCommunicationFail();
             }
             catch
@@ -394,27 +397,30 @@ namespace StartupRMC2
         /// </summary>
         public void Run()
         {
-            // Only one request is sent per thread; with a position queued on every tick, trim and
-            // playback requests wait until position updates stop.
-            if (nextPosChanged)
+            lock (target)
             {
-                nextPosChanged = false;
-                SendPos();
-            }
-            else if (nextTrimChanged)
-            {
-                nextTrimChanged = false;
-                SendTrim();
-            }
-            else if (nextPlayMotChanged)
-            {
-                nextPlayMotChanged = false;
-                PlayMot();
-            }
-            else if (nextPlayScenChanged)
-            {
-                nextPlayScenChanged = false;
-                PlayScen();
+                // Only one request is sent per thread; with a position queued on every tick, trim
+                // and playback requests wait until position updates stop.
+                if (nextPosChanged)
+                {
+                    nextPosChanged = false;
+                    SendPos();
+                }
+                else if (nextTrimChanged)
+                {
+                    nextTrimChanged = false;
+                    SendTrim();
+                }
+                else if (nextPlayMotChanged)
+                {
+                    nextPlayMotChanged = false;
+                    PlayMot();
+                }
+                else if (nextPlayScenChanged)
+                {
+                    nextPlayScenChanged = false;
+                    PlayScen();
+                }
             }
         }
 

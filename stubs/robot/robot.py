@@ -6,10 +6,12 @@ It opens a pseudo-terminal, links its slave side at PORT, and answers the frames
 between the first and the last, & 0x7F) is wrong. It keeps what it is sent (current position,
 home, trims, 40 motions of up to 40 poses, 4 scenarios of up to 200 motions) and answers reads
 from that. The state is kept in PORT.state, one "name values..." line each; a state file that is
-there at the start is loaded, so "firmware 1 2 0" in it makes the robot answer another version.
+there at the start is loaded, so "firmware 1 2 0" in it makes the robot answer another version,
+and "nak 252 250" makes it refuse those commands: NAK in place of ACK, nothing changed.
 
 usage: robot.py PORT
 """
+import copy
 import os
 import pty
 import sys
@@ -116,6 +118,9 @@ def main(port):
             frame, buf = buf[:n], buf[n:]
             if n > 1 and sum(frame[1:-1]) & 0x7F != frame[-1]:
                 os.write(master, bytes([NAK]))
+                continue
+            if frame[0] in state.get("nak", []):
+                os.write(master, bytes([NAK] + answer(copy.deepcopy(state), frame)[1:]))
                 continue
             os.write(master, bytes(answer(state, frame)))
             save(state, path)

@@ -54,6 +54,12 @@ namespace Tests
             Process.Start("kill", "-STOP " + process.Id).WaitForExit();
         }
 
+        /// <summary>Lets a stopped robot go on: it answers what was sent meanwhile.</summary>
+        public void Continue()
+        {
+            Process.Start("kill", "-CONT " + process.Id).WaitForExit();
+        }
+
         public void Dispose()
         {
             process.Kill();

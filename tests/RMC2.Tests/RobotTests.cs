@@ -15,7 +15,6 @@ public class RobotTests
     static RobotTests()
     {
         SerialController.Instance.NotifyCommunicationFail += () => Fails++;
-        DisplayState.Instance.NotifyConnectionChange += () => { };
     }
 
     /// <summary>Opens SerialController on the robot and runs the job on the UI thread.</summary>

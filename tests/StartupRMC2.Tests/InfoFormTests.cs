@@ -129,6 +129,14 @@ public class InfoFormTests
 
                 Ui.Click(form, "buttonRegister");
                 Assert.Equal(robot["pos"], robot["home"]);
+
+                // a change made while the robot is still busy with the one before is sent after it
+                robot.Stop();
+                Channels(form)[3].Value = 121;
+                Assert.True(Ui.Wait(() => !Ui.Field<System.Timers.Timer>(SerialController.Instance, "sbTimer").Enabled));
+                Channels(form)[4].Value = 122;
+                robot.Continue();
+                Assert.True(Ui.Wait(() => robot["pos"][4] == 122));
             });
             Assert.Contains("Attenzione e cautela", Ui.Shown);
         }
