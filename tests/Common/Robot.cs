@@ -1,5 +1,6 @@
-// Test helpers: the robot stand-in (stubs/robot/robot.py) as a process of its own, a UI thread for
-// the forms, and a closer that answers the modal message boxes as a user would.
+// Test helpers: the robot stand-in (stubs/robot/robot.py) as a process of its own, the program's
+// SerialController opened on it, a UI thread for the forms, and a closer that answers the modal
+// message boxes as a user would. (StartupRMC2's own classes come from its test project's global using.)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -9,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using RMC2;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -19,6 +21,16 @@ namespace Tests
         public static readonly string Root = FindRoot();
         public readonly string Port = Path.Combine(Path.GetTempPath(), "robot-" + Guid.NewGuid().ToString("N").Substring(0, 8));
         private readonly Process process;
+
+        /// <summary>Failures that SerialController reported, as the program's start subscribes to them.</summary>
+        public static int Fails;
+        /// <summary>What the last progress dialog said as it closed.</summary>
+        public static string Told;
+
+        static Robot()
+        {
+            SerialController.Instance.NotifyCommunicationFail += () => Fails++;
+        }
 
         /// <param name="seed">state lines the robot starts from, such as "firmware 1 2 0"</param>
         public Robot(string seed = "")
@@ -60,6 +72,35 @@ namespace Tests
             Process.Start("kill", "-CONT " + process.Id).WaitForExit();
         }
 
+        /// <summary>A pose of 24 angles counting up from first.</summary>
+        public static Position Pose(byte speed, int first)
+        {
+            return new Position(speed, Enumerable.Range(first, 24).Select(i => (byte)i).ToArray());
+        }
+
+        /// <summary>Opens the program's SerialController on the robot and runs the job on the UI thread.</summary>
+        public void Run(Action job)
+        {
+            Xunit.Assert.True(SerialController.Instance.Open(Port));
+            Ui.Shown.Clear();
+            Fails = 0;
+            var dialogs = new HashSet<Form>();
+            try
+            {
+                Ui.Run(job, f =>
+                {
+                    if (f is ProgressDialog && dialogs.Add(f)) f.FormClosing += (s, e) => Told = Ui.Field<Label>(f, "label1").Text;
+                    return null;
+                });
+            }
+            finally
+            {
+                // as a user does, the window is closed once the robot has answered the last send
+                Ui.Wait(() => Ui.Field<Thread>(SerialController.Instance, "sendThread")?.IsAlive != true);
+                SerialController.Instance.Close();
+            }
+        }
+
         public void Dispose()
         {
             process.Kill();
@@ -77,7 +118,7 @@ namespace Tests
         /// <summary>A private field of a form or class, such as a form's button.</summary>
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            return (T)owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public static void Click(Form form, string button)

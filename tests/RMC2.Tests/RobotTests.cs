@@ -1,45 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using RMC2;
 using GainPosition = StartupRMC2.GainPosition;
 using Tests;
+using static Tests.Robot;
 using Xunit;
 
 public class RobotTests
 {
-    /// <summary>Failures that SerialController reported, as the program's start subscribes to them.</summary>
-    internal static int Fails;
-
-    static RobotTests()
-    {
-        SerialController.Instance.NotifyCommunicationFail += () => Fails++;
-    }
-
-    /// <summary>Opens SerialController on the robot and runs the job on the UI thread.</summary>
-    internal static void WithRobot(Robot robot, Action job)
-    {
-        Assert.True(SerialController.Instance.Open(robot.Port));
-        Ui.Shown.Clear();
-        Fails = 0;
-        try
-        {
-            Ui.Run(job);
-        }
-        finally
-        {
-            // as a user does, the window is closed once the robot has answered the last send
-            Ui.Wait(() => Ui.Field<Thread>(SerialController.Instance, "sendThread")?.IsAlive != true);
-            SerialController.Instance.Close();
-        }
-    }
-
-    private static Position Pose(byte speed, int first)
-    {
-        return new Position(speed, Enumerable.Range(first, 24).Select(i => (byte)i).ToArray());
-    }
-
     private static string Line(string name, Position p)
     {
         return name + " " + string.Join(" ", p.Pos) + "\n";
@@ -50,7 +19,7 @@ public class RobotTests
     {
         using (var robot = new Robot(Line("pos", Pose(0, 30))))
         {
-            WithRobot(robot, SerialController.Instance.GetPos);
+            robot.Run(SerialController.Instance.GetPos);
             Assert.Equal(Pose(0, 30), DisplayState.Instance.NowPos);
         }
     }
@@ -60,7 +29,7 @@ public class RobotTests
     {
         using (var robot = new Robot())
         {
-            WithRobot(robot, () =>
+            robot.Run(() =>
             {
                 SerialController.Instance.SendPosNow(Pose(0, 60));
                 Assert.Equal(Pose(0, 60).Pos.Select(b => (int)b), robot["pos"]);
@@ -68,7 +37,7 @@ public class RobotTests
                 SerialController.Instance.SetPosQueue(Pose(0, 50));
                 Assert.True(Ui.Wait(() => robot["pos"][0] == 50));
             });
-            Assert.Equal(0, Fails);
+            Assert.Equal(0, Robot.Fails);
         }
     }
 
@@ -77,7 +46,7 @@ public class RobotTests
     {
         using (var robot = new Robot())
         {
-            WithRobot(robot, () =>
+            robot.Run(() =>
             {
                 SerialController.Instance.SendPosNow(Pose(0, 70));
                 SerialController.Instance.WriteHomePos(true);
@@ -110,17 +79,17 @@ public class RobotTests
             mot.AddData(new GainPosition(11, 1, 2, 3, 4));
             DisplayState.Instance.MotIndex = 5;
             DisplayState.Instance.NowMot[5] = mot;
-            WithRobot(robot, SerialController.Instance.WriteMot);
+            robot.Run(SerialController.Instance.WriteMot);
             Assert.Equal(2, robot["motcount"][5]);
 
             DisplayState.Instance.NowMot[5] = new Motion();
-            WithRobot(robot, SerialController.Instance.ReadMot);
+            robot.Run(SerialController.Instance.ReadMot);
             var read = DisplayState.Instance.NowMot[5].PosList;
             Assert.Equal(Pose(3, 100), read[0]);
             GainPosition gain = Assert.IsType<GainPosition>(read[1]);
             Assert.Equal(11, gain.Speed);
             Assert.Equal(((GainPosition)mot.PosList[1]).Pos, gain.Pos);
-            Assert.Equal(0, Fails);
+            Assert.Equal(0, Robot.Fails);
         }
     }
 
@@ -129,7 +98,7 @@ public class RobotTests
     {
         using (var robot = new Robot("motcount 0 0 2" + string.Concat(Enumerable.Repeat(" 0", 37)) + "\nmot.2.0 0 " + Line("", Pose(0, 10)) + "mot.2.1 0 " + Line("", Pose(0, 110))))
         {
-            WithRobot(robot, () =>
+            robot.Run(() =>
             {
                 SerialController.Instance.SetPlayMotQueue(2);
                 Assert.True(Ui.Wait(() => robot["pos"][0] == 110));
@@ -142,7 +111,7 @@ public class RobotTests
     {
         using (var robot = new Robot("pos " + string.Join(" ", Enumerable.Repeat(7, 24)) + "\ntrim 17" + string.Concat(Enumerable.Repeat(" 25", 23)) + "\n"))
         {
-            WithRobot(robot, () =>
+            robot.Run(() =>
             {
                 SerialController.Instance.ReadTrim();
                 Assert.Equal(new[] { "Attenzione" }, Ui.Shown);
@@ -192,8 +161,8 @@ public class RobotTests
         using (var robot = new Robot())
         {
             robot.Stop();
-            WithRobot(robot, () => SerialController.Instance.SendPosNow(new Position()));
-            Assert.Equal(1, Fails);
+            robot.Run(() => SerialController.Instance.SendPosNow(new Position()));
+            Assert.Equal(1, Robot.Fails);
         }
     }
 
@@ -202,7 +171,7 @@ public class RobotTests
     {
         using (var robot = new Robot("firmware 1 2 0\n"))
         {
-            WithRobot(robot, SerialController.Instance.Connect);
+            robot.Run(SerialController.Instance.Connect);
             Assert.Equal(new[] { "Errore" }, Ui.Shown);
             Assert.False(DisplayState.Instance.IsConnected);
             Assert.Equal("1.2.0", DisplayState.Instance.FirmVerStr);

@@ -25,7 +25,7 @@ public class ScenarioFormTests
     {
         for (int i = 0; i < 4; i++) DisplayState.Instance.NowScen[i] = new Scenario();
         DisplayState.Instance.ScenIndex = 0;
-        RobotTests.WithRobot(robot, () =>
+        robot.Run(() =>
         {
             using (var form = new ScenarioForm())
             {
