@@ -71,9 +71,11 @@ public class StartTests
                 if (!(f is ScenarioForm)) return null;
                 DisplayState.Instance.NowScen[2] = new Scenario();
                 DisplayState.Instance.NowScen[2].AddData(7);
-                Ui.Wait(() => File.ReadAllText("Backup.xml").Contains("<int>7</int>"));
+                // the timer may be writing the file: wait for a whole one holding the 7
+                string backup = null;
+                Ui.Wait(() => (backup = File.ReadAllText("Backup.xml")).Contains("<int>7</int>") && backup.TrimEnd().EndsWith("</Backup>"));
                 // what a kill at this moment leaves on disk
-                killed = new[] { File.ReadAllText("Setting.xml"), File.ReadAllText("Backup.xml") };
+                killed = new[] { File.ReadAllText("Setting.xml"), backup };
                 return f.Close;
             });
             File.WriteAllText("Setting.xml", killed[0]);
