@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using RMC2;
 using Tests;
@@ -65,21 +66,21 @@ public class StartTests
         using (var robot = new Robot())
         {
             Session(robot.Port, true);
-            string[] killed = null;
+            string setting = null;
             Ui.Run(Main, f =>
             {
                 if (!(f is ScenarioForm)) return null;
                 DisplayState.Instance.NowScen[2] = new Scenario();
                 DisplayState.Instance.NowScen[2].AddData(7);
-                // the timer may be writing the file: wait for a whole one holding the 7
-                string backup = null;
-                Ui.Wait(() => (backup = File.ReadAllText("Backup.xml")).Contains("<int>7</int>") && backup.TrimEnd().EndsWith("</Backup>"));
-                // what a kill at this moment leaves on disk
-                killed = new[] { File.ReadAllText("Setting.xml"), backup };
+                // what a kill leaves once the timer has written the 7: a whole backup (the timer
+                // may be mid-write, and other scenarios may hold a 7 of their own)
+                Backup saved;
+                Ui.Wait(() => { File.Copy("Backup.xml", "Killed.xml", true); return SettingManager.Read(out saved, (Type[])typeof(Program).GetField("backupTypes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), "Killed.xml") == 0 && saved.NowScen[2].MotList.SequenceEqual(new[] { 7 }); });
+                setting = File.ReadAllText("Setting.xml");
                 return f.Close;
             });
-            File.WriteAllText("Setting.xml", killed[0]);
-            File.WriteAllText("Backup.xml", killed[1]);
+            File.WriteAllText("Setting.xml", setting);
+            File.Copy("Killed.xml", "Backup.xml", true);
             DisplayState.Instance.NowScen[2] = new Scenario();
             Ui.Shown.Clear();
 
