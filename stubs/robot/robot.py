@@ -2,7 +2,7 @@
 """Stand-in for the 24-channel robot on its serial line (the real device is not here).
 
 It opens a pseudo-terminal, links its slave side at PORT, and answers the frames that
-001_RMC2/src/RK01SC.cs sends: ACK 0x06, NAK 0x15 for a frame whose checksum (sum of the bytes
+RMC2/src/RK01SC.cs sends: ACK 0x06, NAK 0x15 for a frame whose checksum (sum of the bytes
 between the first and the last, & 0x7F) is wrong. It keeps what it is sent (current position,
 home, trims, 40 motions of up to 40 poses, 4 scenarios of up to 200 motions) and answers reads
 from that. The state is kept in PORT.state, one "name values..." line each; a state file that is
