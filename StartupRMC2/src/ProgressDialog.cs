@@ -16,7 +16,7 @@ namespace StartupRMC2
         /// which run on a thread-pool thread, so subscribers run off the UI thread and must marshal
         /// any control access themselves.
         /// </summary>
-        private IrregularEndEventHandler b;
+        private IrregularEndEventHandler isFailInCommunication;
         private BackgroundWorker backgroundWorker1;
         /// <summary>
         /// True from just before the worker starts until RunWorkerCompleted; FormClosing refuses to
@@ -36,12 +36,12 @@ namespace StartupRMC2
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                this.b += value;
+                this.isFailInCommunication += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                this.b -= value;
+                this.isFailInCommunication -= value;
             }
         }
 
@@ -225,7 +225,7 @@ namespace StartupRMC2
                 if (posElement == null)
                 {
                     // comunicazione fallita
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -236,7 +236,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
             worker.ReportProgress(100);
@@ -262,7 +262,7 @@ namespace StartupRMC2
                 if (posElement == null)
                 {
                     // Comunicazione fallita
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -273,7 +273,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
             worker.ReportProgress(100);
@@ -303,7 +303,7 @@ namespace StartupRMC2
                 // communication failure.
                 if (result != 0)
                 {
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -313,7 +313,7 @@ namespace StartupRMC2
                 result = target.SetHomePos();
                 if (result != 0)
                 {
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -328,7 +328,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -357,7 +357,7 @@ namespace StartupRMC2
                 if (result != 0)
                 {
                     // comunicazione fallita
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -372,7 +372,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -404,7 +404,7 @@ namespace StartupRMC2
                 int num = target.ReadPosNum(posNum);
                 if (num < 0)
                 {
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -420,7 +420,7 @@ namespace StartupRMC2
                     if (posElement == null)
                     {
                         // comunicazione fallita
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
                     else
@@ -440,7 +440,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -479,7 +479,7 @@ namespace StartupRMC2
                     if (result != 0)
                     {
                         //失敗処理
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
 
@@ -506,7 +506,7 @@ namespace StartupRMC2
                         if (result != 0)
                         {
                             //失敗処理
-                            b.Invoke();
+                            isFailInCommunication.Invoke();
                             return;
                         }
 
@@ -520,7 +520,7 @@ namespace StartupRMC2
                     if (result != 0)
                     {
                         //失敗処理
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
 
@@ -531,7 +531,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -567,7 +567,7 @@ namespace StartupRMC2
                     num = target.ReadPosNum(i);
                     if (num < 0)
                     {
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
 
@@ -581,7 +581,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -611,7 +611,7 @@ namespace StartupRMC2
                 int num = target.ReadMotNum(scenNum);
                 if (num < 0)
                 {
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -628,7 +628,7 @@ namespace StartupRMC2
                     if (motNum == -1)
                     {
                         //通信fail
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
                     else
@@ -646,7 +646,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -684,7 +684,7 @@ namespace StartupRMC2
                     if (result != 0)
                     {
                         //失敗処理
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
 
@@ -701,7 +701,7 @@ namespace StartupRMC2
                         if (result != 0)
                         {
                             //失敗処理
-                            b.Invoke();
+                            isFailInCommunication.Invoke();
                             // Returns at the first failed element, so WriteMotNum is not sent for
                             // this scenario.
                             return;
@@ -715,7 +715,7 @@ namespace StartupRMC2
                     if (result != 0)
                     {
                         //失敗処理
-                        b.Invoke();
+                        isFailInCommunication.Invoke();
                         return;
                     }
 
@@ -726,7 +726,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
 
@@ -755,7 +755,7 @@ namespace StartupRMC2
                 if (result != 0)
                 {
                     // comunicazione fallita
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
 
@@ -765,7 +765,7 @@ namespace StartupRMC2
                 if (trim == null)
                 {
                     // comunicazione fallita
-                    b.Invoke();
+                    isFailInCommunication.Invoke();
                     return;
                 }
                 else//通信success
@@ -779,7 +779,7 @@ namespace StartupRMC2
             catch//通信fail
             {
                 // comunicazione fallita
-                b.Invoke();
+                isFailInCommunication.Invoke();
                 return;
             }
             worker.ReportProgress(100);
