@@ -398,10 +398,10 @@ namespace StartupRMC2
             try
             {
                 // The cast keeps only the low byte, so an index of 256 addresses slot 0.
-                byte posNum = (byte)DisplayState.Instance.MotIndex;
+                byte motNum = (byte)DisplayState.Instance.MotIndex;
 
                 //ポジション数読み出し
-                int num = target.ReadPosNum(posNum);
+                int num = target.ReadPosNum(motNum);
                 if (num < 0)
                 {
                     isFailInCommunication.Invoke();
@@ -416,7 +416,7 @@ namespace StartupRMC2
                 for (byte i = 0; i < num; i++)
                 {
                     //        番地読み出し
-                    AbstractPosition posElement = target.ReadPos(posNum, i);
+                    AbstractPosition posElement = target.ReadPos(motNum, i);
                     if (posElement == null)
                     {
                         // comunicazione fallita
@@ -435,7 +435,7 @@ namespace StartupRMC2
 
                 // Replaces the whole slot with a new Motion only when every position was read; a
                 // failed read above ends the job with the old Motion in place.
-                DisplayState.Instance.NowMot[posNum] = rMot;
+                DisplayState.Instance.NowMot[motNum] = rMot;
             }
             catch//通信fail
             {
@@ -465,8 +465,8 @@ namespace StartupRMC2
             try
             {
                 //書き込みデータの設定
-                byte posNum = (byte)DisplayState.Instance.MotIndex;
-                Motion writeMot = DisplayState.Instance.NowMot[posNum];
+                byte motNum = (byte)DisplayState.Instance.MotIndex;
+                Motion writeMot = DisplayState.Instance.NowMot[motNum];
 
                 //書込数を読み込み
                 int size = writeMot.PosList.Count;
@@ -475,7 +475,7 @@ namespace StartupRMC2
                 //クリア状態への書込み
                 if (size == 0)
                 {
-                    result = target.WritePosNum(posNum, (byte)0);
+                    result = target.WritePosNum(motNum, (byte)0);
                     if (result != 0)
                     {
                         //失敗処理
@@ -496,11 +496,11 @@ namespace StartupRMC2
                         // in the catch below.
                         if (writeMot.PosList[i] is GainPosition)//ゲインタイプへの書込み
                         {
-                            result = target.WritePos(posNum, i, (GainPosition)writeMot.PosList[i]);
+                            result = target.WritePos(motNum, i, (GainPosition)writeMot.PosList[i]);
                         }
                         else//通常タイプへの書込み
                         {
-                            result = target.WritePos(posNum, i, (Position)writeMot.PosList[i]);
+                            result = target.WritePos(motNum, i, (Position)writeMot.PosList[i]);
                         }
 
                         if (result != 0)
@@ -516,7 +516,7 @@ namespace StartupRMC2
 
                     // The count is written after all elements. The cast keeps only the low byte of
                     // Count.
-                    result = target.WritePosNum(posNum, (byte)writeMot.PosList.Count);
+                    result = target.WritePosNum(motNum, (byte)writeMot.PosList.Count);
                     if (result != 0)
                     {
                         //失敗処理
