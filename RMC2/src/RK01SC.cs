@@ -373,7 +373,7 @@ namespace RMC2
                 byte[] wk = new byte[24];
                 Array.Copy(this.rxb, 1, wk, 0, 24);
                 // Speed is not part of the reply, so the returned Position carries 0.
-                Position recvPos = new Position((byte)0.0, wk);
+                Position recvPos = new Position(0x00, wk);
                 return recvPos;
             }
             else
@@ -535,7 +535,7 @@ namespace RMC2
             {
                 // Each joint is shifted by GAIN_OFFSET (6) on the wire; a value of -6 is sent as
                 // 0, and ReadPos subtracts the same 6.
-                this.txb[i + 4] = (byte)((int)srcPos.Pos[i] + GAIN_OFFSET);
+                this.txb[i + 4] = (byte)(srcPos.Pos[i] + GAIN_OFFSET);
             }
             txb[28] = getTxbCheckSum();
 
@@ -897,7 +897,7 @@ namespace RMC2
             {
                 // Each trim is shifted by TRIM_OFFSET (20) to fit a byte, so -20..235 maps onto
                 // 0..255; a trim of -3 goes out as 17.
-                this.txb[i + 1] = (byte)((int)srcTrim.Pos[i] + TRIM_OFFSET);
+                this.txb[i + 1] = (byte)(srcTrim.Pos[i] + TRIM_OFFSET);
             }
             this.txb[25] = getTxbCheckSum();
 

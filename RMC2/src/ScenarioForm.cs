@@ -703,7 +703,7 @@ namespace RMC2
         private void listViewScenario_ItemDrag(object sender, ItemDragEventArgs e)
         {
             // ドラッグを開始
-            this.listViewScenario.DoDragDrop((ListViewItem)e.Item, DragDropEffects.Move);
+            this.listViewScenario.DoDragDrop(e.Item, DragDropEffects.Move);
         }
         private void listViewScenario_DragEnter(object sender, DragEventArgs e)
         {

@@ -49,7 +49,7 @@ namespace RMC2
             // the constructor, so there is exactly one timer.
             this.sbTimer = new System.Timers.Timer();										//System.Timers
 
-            this.sbTimer.Interval = (double)interval;									//作動間隔(ミリ秒単位)
+            this.sbTimer.Interval = interval;									//作動間隔(ミリ秒単位)
 
             this.sbTimer.Elapsed	+= new System.Timers.ElapsedEventHandler(this.myElapsed);	//作動間隔を越えたらmyElapsedを呼ぶ
 

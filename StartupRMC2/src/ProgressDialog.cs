@@ -61,8 +61,7 @@ namespace StartupRMC2
         /// </summary>
         private void SelectDoWorkEventHandler()
         {
-            ProgressDialog.Command nowCommand = this.nowCommand;
-            switch (nowCommand)
+            switch (this.nowCommand)
             {
                 case ProgressDialog.Command.CONNECT:
                     this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.bgWorker_DoWork_Connect);
@@ -475,7 +474,7 @@ namespace StartupRMC2
                 //クリア状態への書込み
                 if (size == 0)
                 {
-                    result = target.WritePosNum(motNum, (byte)0);
+                    result = target.WritePosNum(motNum, 0);
                     if (result != 0)
                     {
                         //失敗処理
@@ -680,7 +679,7 @@ namespace StartupRMC2
                 //クリア状態への書込み
                 if (size == 0)
                 {
-                    result = target.WriteMotNum(scenNum, (byte)0);
+                    result = target.WriteMotNum(scenNum, 0);
                     if (result != 0)
                     {
                         //失敗処理
