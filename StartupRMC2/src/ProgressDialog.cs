@@ -120,13 +120,13 @@ namespace StartupRMC2
 
         private bool CheckFirmVer(string firmVerStr)
         {
-            string[] strArray = firmVerStr.Split(new char[] { '.' });
-            int[] numArray = new int[strArray.Length];
-            for (int i = 0; i < strArray.Length; i++)
+            string[] parts = firmVerStr.Split(new char[] { '.' });
+            int[] ver = new int[parts.Length];
+            for (int i = 0; i < parts.Length; i++)
             {
-                numArray[i] = int.Parse(strArray[i]);
+                ver[i] = int.Parse(parts[i]);
             }
-            return ((((numArray[0] == 1) && (numArray[1] == 1)) && (numArray[2] >= 0)) && (numArray[2] <= 9));
+            return ((((ver[0] == 1) && (ver[1] == 1)) && (ver[2] >= 0)) && (ver[2] <= 9));
         }
 
         /// <summary>
